@@ -122,7 +122,7 @@ namespace qfg5msg
             Byte[] lastBytes;
             Byte[] stringChars;
             Int32 index;
-            Boolean unicode = false;
+            Boolean scrambled = false;
             String line;
             Int32 gameID;
             Int32 tmp;
@@ -136,7 +136,7 @@ namespace qfg5msg
             gameID = inputFile[4];
             if (gameID > 3)
             {
-                unicode = true;
+                scrambled = true;
             }
             else if (gameID == 2)
             {
@@ -190,7 +190,7 @@ namespace qfg5msg
 
                 //decode dialogue
                 //international
-                if (!unicode)
+                if (!scrambled)
                 {
                     for (i = index; i < index + lineLength; i++)
                     {
@@ -202,7 +202,7 @@ namespace qfg5msg
                     output += (line + Environment.NewLine + Environment.NewLine);
                     continue;
                 }
-                //unicode
+                //scrambled
                 else
                 {
                     // The scrambled text comes in four-byte groups, and the group's bytes come out
