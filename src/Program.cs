@@ -109,11 +109,11 @@ namespace qfg5msg
 
             String output = null;
             byte[] inputFile = File.ReadAllBytes(args[0]);
-            // offset is the position of the first record and previousIter the distance from a
+            // offset is the position of the first record and textOffset the distance from a
             // record's start to its text; both are fixed per game version.
             Int32 offset = 0x10;
             Int32 iter = offset;
-            Int32 previousIter = 0x20;
+            Int32 textOffset = 0x20;
             // Width in bytes of one 0x41 0x30 marker block skipped before the text.
             const Int32 lineBreakSize = 13;
             // Count of padding bytes that follow each text run before the next record.
@@ -144,7 +144,7 @@ namespace qfg5msg
                 // the record start, two bytes earlier in each case than in other versions.
                 offset = 0xE;
                 iter = offset;
-                previousIter = 0x1c;
+                textOffset = 0x1c;
             }
             do
             {
@@ -163,7 +163,7 @@ namespace qfg5msg
                 lineLength = BitConverter.ToInt16(lastBytes, 0);
 
                 //find start of string
-                index = iter + previousIter;
+                index = iter + textOffset;
                 // A run of 0x41 0x30 markers, each lineBreakSize (13) bytes long, can precede the
                 // text; all of them are skipped so index lands on the first text byte. The
                 // record's length field does not include these markers.
