@@ -117,7 +117,7 @@ namespace qfg5msg
             // Width in bytes of one 0x41 0x30 marker block skipped before the text.
             const Int32 lineBreakSize = 13;
             // Count of padding bytes that follow each text run before the next record.
-            const Int32 numEmptyLines = 4;
+            const Int32 paddingSize = 4;
             Int16 lineLength;
             Byte[] lastBytes;
             Byte[] stringChars;
@@ -178,15 +178,15 @@ namespace qfg5msg
                 //find end of string and set next iteration point
                 if (lineLength == 0)
                 {
-                    // A zero length still advances past the numEmptyLines padding bytes, so the
+                    // A zero length still advances past the paddingSize bytes of padding, so the
                     // next record starts four bytes after the skipped markers and no blank entry
                     // is written.
-                    iter = index + numEmptyLines;
+                    iter = index + paddingSize;
                     continue;
                 }
-                // The next record header begins numEmptyLines (4) bytes after the text; with index
+                // The next record header begins paddingSize (4) bytes after the text; with index
                 // 0x30 and length 10 the next iter is 0x3e.
-                iter = index + lineLength + numEmptyLines;
+                iter = index + lineLength + paddingSize;
 
                 //decode dialogue
                 //international
