@@ -119,7 +119,7 @@ namespace qfg5msg
             // Count of padding bytes that follow each text run before the next record.
             const Int32 paddingSize = 4;
             Int16 lineLength;
-            Byte[] lastBytes;
+            Byte[] lengthBytes;
             Byte[] stringChars;
             Int32 index;
             Boolean scrambled = false;
@@ -154,13 +154,13 @@ namespace qfg5msg
                     // Version 2 files keep the 16-bit length at +0x14 rather than +0x18, matching
                     // their two-byte-smaller record layout. The length is read little-endian and
                     // is signed, so a length field of 0x8000 or more comes out negative.
-                    lastBytes = new byte[] { inputFile[iter + 0x14], inputFile[iter + 0x15] };
+                    lengthBytes = new byte[] { inputFile[iter + 0x14], inputFile[iter + 0x15] };
                 }
                 else
                 {
-                    lastBytes = new byte[] { inputFile[iter + 0x18], inputFile[iter + 0x19] };
+                    lengthBytes = new byte[] { inputFile[iter + 0x18], inputFile[iter + 0x19] };
                 }
-                lineLength = BitConverter.ToInt16(lastBytes, 0);
+                lineLength = BitConverter.ToInt16(lengthBytes, 0);
 
                 //find start of string
                 index = iter + textOffset;
