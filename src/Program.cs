@@ -109,10 +109,9 @@ namespace qfg5msg
 
             String output = null;
             byte[] inputFile = File.ReadAllBytes(args[0]);
-            // offset is the position of the first record and textOffset the distance from a
-            // record's start to its text; both are fixed per game version.
-            Int32 offset = 0x10;
-            Int32 iter = offset;
+            // iter starts at the first record and textOffset is the distance from a record's
+            // start to its text; both are fixed per game version.
+            Int32 iter = 0x10;
             Int32 textOffset = 0x20;
             // Width in bytes of one 0x41 0x30 marker block skipped before the text.
             const Int32 lineBreakSize = 13;
@@ -142,8 +141,7 @@ namespace qfg5msg
             {
                 // For version 2 the first record starts at 0xE and the text sits 0x1c bytes past
                 // the record start, two bytes earlier in each case than in other versions.
-                offset = 0xE;
-                iter = offset;
+                iter = 0xE;
                 textOffset = 0x1c;
             }
             do
