@@ -194,7 +194,7 @@ namespace qfg5msg
                     {
                         // Non-scrambled versions store one byte per character, so each byte widens
                         // straight to a char.
-                        line += System.Convert.ToString((char)inputFile[i]);
+                        line += (char)inputFile[i];
                     }
                     // Each decoded line is followed by a blank line in the output.
                     output += (line + Environment.NewLine + Environment.NewLine);
@@ -325,19 +325,19 @@ namespace qfg5msg
                         //add successful char results to string
                         if (char1 != '\0')
                         {
-                            line += System.Convert.ToString(char1);
+                            line += char1;
                         }
                         if (char2 != '\0')
                         {
-                            line += System.Convert.ToString(char2);
+                            line += char2;
                         }
                         if (char3 != '\0')
                         {
-                            line += System.Convert.ToString(char3);
+                            line += char3;
                         }
                         if (char4 != '\0')
                         {
-                            line += System.Convert.ToString(char4);
+                            line += char4;
                         }
                     }
                 }
