@@ -261,7 +261,7 @@ namespace qfg5msg
                                         // byte 0, byte 3 from byte 2. The table values are all
                                         // even except the apostrophe, so adding highBit sets the
                                         // low bit of the character code.
-                                        highBit = (UInt16)(((stringChars[3] > 0x7f) ? 1 : 0));
+                                        highBit = (UInt16)((stringChars[3] > 0x7f) ? 1 : 0);
                                         if (stringChars[j] > 0x7f)
                                         {
                                             // Only the low seven bits index the table; the top bit
